@@ -110,7 +110,7 @@ public class ChallengesController : MonoBehaviour
         public ChallengeGoalType type;
         public int value;
 
-        public ChallengeGoal(ChallengeGoalType type, int value = 0)
+        public ChallengeGoal(ChallengeGoalType type, int value)
         {
             this.type = type;
             this.value = value;

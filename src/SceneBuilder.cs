@@ -187,7 +187,7 @@ public class SceneBuilder
         {
             new ChallengesController.Challenge(new Goal(GoalType.OVERAL_SCORE, 10)),
             new ChallengesController.Challenge(new Goal(GoalType.PERFECT_SCORE, 3)),
-            new ChallengesController.Challenge(new Goal(GoalType.SURVIVAL), new Effect(EffectType.TIME_LIMIT, 30)),
+            new ChallengesController.Challenge(new Goal(GoalType.SURVIVAL, 30), new Effect(EffectType.TIME_LIMIT, 30)),
             new ChallengesController.Challenge(new Goal(GoalType.OVERAL_SCORE, 15), new Effect(EffectType.EXACT_MATCH)),
             new ChallengesController.Challenge(new Goal(GoalType.OVERAL_SCORE, 15), new Effect(EffectType.REVERSED_CONTROLS), new Effect(EffectType.SPEED, 2)),
             new ChallengesController.Challenge(new Goal(GoalType.PERFECT_SCORE, 5), new Effect(EffectType.ONLY_PERFECTS)),

@@ -123,13 +123,11 @@ namespace UnityEngine
 
         public bool HasProperty(string name) => colors.ContainsKey(name);
         public void SetColor(string name, Color value) => colors[name] = value;
-        public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : default(Color);
     }
 
     public class TextMesh : Component
     {
         public string text { get; set; } = "";
-        public Color color { get; set; } = Color.white;
     }
 
     public class ParticleSystem : Component
@@ -198,7 +196,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public float pitch { get; set; } = 1f;
-        public float volume { get; set; } = 1f;
 
         public bool isPlaying => false;
 

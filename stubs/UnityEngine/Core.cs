@@ -529,12 +529,7 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         public static void SetString(string key, string value) => values[key] = value;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => values.ContainsKey(key);
         public static void DeleteAll() => values.Clear();
-
-        public static void Save()
-        {
-        }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
