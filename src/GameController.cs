@@ -561,6 +561,11 @@ public class GameController : MonoBehaviour
                 UI.gameplayTemporaryInfoField.text = "Challenge\nfailed!";
                 UI.gameplayScoreField.gameObject.SetActive(false);
                 UI.gameplayChallengeTimeField.gameObject.SetActive(false);
+
+                // A ball's miss keeps the remaining seconds for a SURVIVAL revive, as ChallengeFailed
+                // does before it forces the miss.
+                if (!force)
+                    timeLimitBeforeRevive = timeLimit;
  
                 if (challengeCache.goal.type == ChallengesController.ChallengeGoalType.OVERAL_SCORE)
                 {

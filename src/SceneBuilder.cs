@@ -91,6 +91,7 @@ public class SceneBuilder
         ui.gameplay = Add<Canvas>("Gameplay", t);
         Transform gameplay = ui.gameplay.transform;
         ui.gameplayScoreField = Label("Score", gameplay);
+        ui.gameplay.gameObject.AddComponent<GameplayUIController>().scoreField = ui.gameplayScoreField;
         ui.gameplayChallengeTimeField = Label("Time", gameplay);
         ui.gameplayTemporaryInfoField = Label("Info", gameplay);
         ui.startFromReviveCounter = Label("Counter", gameplay);

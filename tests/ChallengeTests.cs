@@ -78,10 +78,19 @@ public class ChallengeTests
     }
 
     [Fact]
-    public void TheClockRunningOutCompletesSurvival()
+    public void TheClockRunningOutCompletesSurvivalAndARevivedRoundResumesIt()
     {
         Start(3);
         Assert.Equal("SURVIVE", Play.Text("Score"));
+
+        Play.Catch(0.6f);
+        Play.Drop();
+        string left = Play.Game.UI.gameplayChallengeTimeField.text;
+        Play.Frames(125);
+        Play.Click("Revive");
+        Play.Frames(185);
+        Assert.Equal("00:" + (int.Parse(left.Substring(3)) - 1).ToString("00"), Play.Text("Time"));
+
         while (Play.Game.playing)
         {
             Play.Catch(0.6f);
