@@ -251,7 +251,7 @@ public class SceneBuilder
 
     static T Add<T>(string name, Transform parent) where T : Component
     {
-        GameObject go = new GameObject(name, typeof(T) == typeof(Transform) ? new System.Type[0] : new[] { typeof(T) });
+        GameObject go = new GameObject(name, typeof(T));
         go.transform.SetParent(parent);
         return go.GetComponent<T>();
     }

@@ -195,6 +195,13 @@ namespace DG.Tweening
 
         internal static Tweener Make(object target, float duration, System.Action begin, System.Action<float> set) => Add(new Tweener { target = target, duration = duration, onStart = begin, apply = (p, e) => set(e) });
 
+        // One float read by get when the tween starts, moved to end and written by set.
+        internal static Tweener To(object target, float duration, System.Func<float> get, System.Action<float> set, float end)
+        {
+            float from = 0f;
+            return Make(target, duration, () => from = get(), e => set(Lerp(from, end, e)));
+        }
+
         internal static T Add<T>(T t) where T : Tween
         {
             if (runner == null)
@@ -265,24 +272,22 @@ namespace DG.Tweening
 
         public static Tweener DOMoveY(this Transform target, float endValue, float duration)
         {
-            float from = 0f;
-            return DOTween.Make(target, duration, () => from = target.position.y, e =>
+            return DOTween.To(target, duration, () => target.position.y, y =>
             {
                 Vector3 v = target.position;
-                v.y = DOTween.Lerp(from, endValue, e);
+                v.y = y;
                 target.position = v;
-            });
+            }, endValue);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {
-            float from = 0f;
-            return DOTween.Make(target, duration, () => from = target.localPosition.y, e =>
+            return DOTween.To(target, duration, () => target.localPosition.y, y =>
             {
                 Vector3 v = target.localPosition;
-                v.y = DOTween.Lerp(from, endValue, e);
+                v.y = y;
                 target.localPosition = v;
-            });
+            }, endValue);
         }
 
         public static Tweener DOPunchRotation(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1)
@@ -300,13 +305,12 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this Material target, float endValue, float duration)
         {
-            float from = 0f;
-            return DOTween.Make(target, duration, () => from = target.color.a, e =>
+            return DOTween.To(target, duration, () => target.color.a, a =>
             {
                 Color c = target.color;
-                c.a = DOTween.Lerp(from, endValue, e);
+                c.a = a;
                 target.color = c;
-            });
+            }, endValue);
         }
 
         public static Tweener DOColor(this Material target, Color endValue, float duration)
