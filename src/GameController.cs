@@ -934,10 +934,11 @@ public class GameController : MonoBehaviour
             else
             {
                 // Remaining burst balls follow every 0.13 s by recursion, bypassing the Update
-                // frame counter.
+                // frame counter, while the round is still played.
                 DOVirtual.DelayedCall(0.13f, delegate
                 {
-                    SpawnBall();
+                    if (playing)
+                        SpawnBall();
                 });
             }
         }

@@ -253,7 +253,7 @@ public class PlayerController : MonoBehaviour {
 		// Stopping the previous shake by id keeps shakes from stacking.
 		DOTween.Kill(shakeTweenId);
 		shakeVector = Vector3.zero;
-		shakeTweenId = DOTween.Shake(() => shakeVector, x => shakeVector = x, 1f, 0.5f, 10, 10f).id;
+		shakeTweenId = DOTween.Shake(() => shakeVector, x => shakeVector = x, 1f, 0.5f, 10, 10f).SetId(this).id;
 	}
 
 	object shakeTweenId;

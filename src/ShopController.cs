@@ -197,6 +197,7 @@ public class ShopController : MonoBehaviour
             if (Storage.GetBool(id))
             {
                 viewMat.shader = itemMat.shader;
+                viewMat.SetColor("_TintColor", itemMat.GetColor("_TintColor"));
             }
             else
             {

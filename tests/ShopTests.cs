@@ -27,6 +27,17 @@ public class ShopTests
     }
 
     [Fact]
+    public void ANetUnlockedSinceTheLastRefreshLosesItsLockedTint()
+    {
+        Play.Boot();
+        Storage.Save("GoldNet", true);
+        Play.Click("Shop");
+
+        Material view = Shop.netsTab.transform.GetChild(0).GetChild(2).GetChild(0).GetComponent<MeshRenderer>().material;
+        Assert.Equal(Shop.nets[2].GetComponent<MeshRenderer>().sharedMaterial.GetColor("_TintColor"), view.GetColor("_TintColor"));
+    }
+
+    [Fact]
     public void ALockedItemIsTriedForOneRound()
     {
         Play.Boot();

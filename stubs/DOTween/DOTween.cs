@@ -24,7 +24,7 @@ namespace DG.Tweening
     {
         const float Eps = 1e-4f;
 
-        public object id = new object();
+        public object id;
         public object target;
         internal float delay, duration, elapsed;
         internal Ease ease = Ease.OutQuad;
@@ -117,6 +117,12 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
             t.ease = ease;
+            return t;
+        }
+
+        public static T SetId<T>(this T t, object id) where T : Tween
+        {
+            t.id = id;
             return t;
         }
 

@@ -123,6 +123,7 @@ namespace UnityEngine
 
         public bool HasProperty(string name) => colors.ContainsKey(name);
         public void SetColor(string name, Color value) => colors[name] = value;
+        public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : Color.white;
     }
 
     public class TextMesh : Component
