@@ -117,7 +117,7 @@ namespace UnityEngine
 
         public Color color
         {
-            get => colors.TryGetValue("_Color", out Color c) ? c : Color.white;
+            get => GetColor("_Color");
             set => colors["_Color"] = value;
         }
 
