@@ -242,11 +242,8 @@ public class PlayerController : MonoBehaviour {
 		playerPos.y = playerTransform.position.y;
 		playerTransform.position = playerPos;
 
-		float velY = shakeVector.y;
-		float velX = shakeVector.x;
-
-		camPos.y = 7.3f + velX;
-		camTransform.position = camPos + Vector3.forward * velY * 0.5f;
+		camPos.y = 7.3f + shakeVector.x;
+		camTransform.position = camPos + Vector3.forward * shakeVector.y * 0.5f;
 	}
 
 	public void ShakeCamera() {
