@@ -463,9 +463,7 @@ public class ShopController : MonoBehaviour
 
         // The 1f forces float division. If total equals defaultItems the divisor is zero, so the
         // result is not a finite number.
-        float percent = 1f * (unlocked - defaultItems) / (total - defaultItems);
-
-        return percent;
+        return 1f * (unlocked - defaultItems) / (total - defaultItems);
     }
 
 
