@@ -833,8 +833,8 @@ public class GameController : MonoBehaviour
             if (hasTimeLimit && timeLimit > -1 && gameMode == GameMode.CHALLENGE && !UI.startFromReviveCounter.gameObject.activeSelf)
             {
                 // Every 30 frames the timer field toggles visibility, which makes it blink. This
-                // happens only when fewer than BALLS_POOL_SIZE (10) seconds remain.
-                if (challengeTimeDt % 30 == 0 && timeLimit < BALLS_POOL_SIZE)
+                // happens only when fewer than 10 seconds remain.
+                if (challengeTimeDt % 30 == 0 && timeLimit < 10)
                 {
                     UI.gameplayChallengeTimeField.gameObject.SetActive(!UI.gameplayChallengeTimeField.gameObject.activeSelf);
                 }
